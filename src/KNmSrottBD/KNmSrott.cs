@@ -58,15 +58,10 @@ namespace KNmSrottBD
                 }
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 this.InicializaServer();
-                object result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null)
-                {
-                    return DBNull.Value;
-                }
-                return result;
+                throw new COMException(ex.GetType().FullName + this.Message);
             }
             catch (Exception ex4)
             {
@@ -496,8 +491,6 @@ namespace KNmSrottBD
             int result;
             object[] array2;
             int result2;
-            object[] array3;
-            int result3;
             try
             {
                 array = (object[])pDataIN;
@@ -517,13 +510,10 @@ namespace KNmSrottBD
                 pDataOUT = array2;
                 return result2;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 this.InicializaServer();
-                array = (object[])pDataIN;
-                result3 = this.com.EjecutarSQL(array, out array3, out pStError);
-                pDataOUT = array3;
-                return result3;
+                throw new COMException(ex.GetType().FullName + this.Message);
             }
             catch (Exception ex)
             {

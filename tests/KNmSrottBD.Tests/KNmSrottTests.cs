@@ -4,9 +4,11 @@ using Midas;
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
+using System.Threading;
 using Xunit;
 
 namespace KNmSrottBD.Tests
@@ -195,9 +197,45 @@ namespace KNmSrottBD.Tests
             int recsOut;
             string error;
             Assert.Equal("1 Ana", Text(records.AS_GetRecords("Reconexion", 0, out recsOut, 0, "", ref parameters, ref owner)));
+            // Mono reports the dropped channel as a timeout: the statement is not sent again, the next one goes through the new channel.
+            Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "SELECT * FROM Reconexion" }, out dataOut, out error));
             Assert.Equal(0, sql.EjecutarSQL(new object[] { "SELECT * FROM Reconexion" }, out dataOut, out error));
             Assert.Equal(new object[] { "1 Ana" }, dataOut);
             Assert.Equal("Usuario requerido", Assert.Throws<COMException>(() => refused.EjecutarSQL(new object[] { "SELECT * FROM Reconexion" }, out dataOut, out error)).Message);
+        }
+
+        [Fact]
+        public void AWriteOrSQLThatTimesOutIsNotSentAgain()
+        {
+            // The stand-in's rows stay locked until both calls, given a one-second timeout, have returned.
+            var rows = typeof(KactusService).GetField("companies", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var apply = Connect("ana", null);
+            var sql = Connect("luis", null);
+            foreach (var srott in new[] { apply, sql })
+            {
+                ((IContextChannel)typeof(KNmSrott).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(srott)).OperationTimeout = TimeSpan.FromSeconds(1);
+            }
+            object dataOut;
+            string error;
+            Exception applied = null, run = null;
+            var calls = new[]
+            {
+                new Thread(() => applied = Record.Exception(() => Apply(apply, "Demora", "1 Ana"))),
+                new Thread(() => run = Record.Exception(() => sql.EjecutarSQL(new object[] { "SELECT * FROM Demora" }, out dataOut, out error)))
+            };
+            lock (rows)
+            {
+                foreach (var call in calls)
+                {
+                    call.Start();
+                }
+                foreach (var call in calls)
+                {
+                    call.Join();
+                }
+            }
+            Assert.IsType<COMException>(applied);
+            Assert.IsType<COMException>(run);
         }
 
         [Fact]
