@@ -7,7 +7,7 @@ namespace KNmSrottBD
     [Guid("14EFB927-F573-4B36-9686-E594C0CCF53C"), ComVisible(true)]
     public interface IKNmSrott
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string service);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

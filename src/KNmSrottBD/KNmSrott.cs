@@ -15,7 +15,7 @@ namespace KNmSrottBD
         private IKNmSrottWCF com;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         object g_data_in, g_data_out;
-        string g_Txterror, g_valueA, g_valueB;
+        string g_Txterror, g_server, g_service;
 
 
 
@@ -23,7 +23,7 @@ namespace KNmSrottBD
 
         private void InicializaServer()
         {
-            Set_Appserver(this.g_valueA, this.g_valueB);
+            Set_Appserver(this.g_server, this.g_service);
             int num = this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror);
             if (num == 1)
             {
@@ -259,11 +259,11 @@ namespace KNmSrottBD
         {
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
-            this.com = new KactusDiscovery.ServiceWrapper<IKNmSrottWCF>(valueA, valueB).Channel;
+            this.g_server = server;
+            this.g_service = service;
+            this.com = new KactusDiscovery.ServiceWrapper<IKNmSrottWCF>(server, service).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)

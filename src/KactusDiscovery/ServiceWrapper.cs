@@ -6,10 +6,10 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        // valueA: the application server's host:port; valueB: the service's name.
-        public ServiceWrapper(string valueA, string valueB)
+        // server: the application server's host:port; service: the service's name.
+        public ServiceWrapper(string server, string service)
         {
-            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + server + "/" + service));
             this.Channel = factory.CreateChannel();
         }
     }
