@@ -24,8 +24,8 @@ namespace KNmSrottBD
         private void InicializaServer()
         {
             Set_Appserver(this.g_server, this.g_service);
-            int num = this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror);
-            if (num == 1)
+            int result = this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror);
+            if (result == 1)
             {
                 throw new COMException(this.g_Txterror);
             }
@@ -63,9 +63,9 @@ namespace KNmSrottBD
                 this.InicializaServer();
                 throw new COMException(ex.GetType().FullName + this.Message);
             }
-            catch (Exception ex4)
+            catch (Exception ex)
             {
-                throw new COMException(ex4.GetType().FullName + ex4.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
@@ -114,9 +114,9 @@ namespace KNmSrottBD
                 Params = "";
                 return result;
             }
-            catch (Exception ex4)
+            catch (Exception ex)
             {
-                throw new COMException(ex4.GetType().FullName + ex4.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -254,7 +254,8 @@ namespace KNmSrottBD
             {
                 throw new COMException(ex.GetType().FullName + ex.Message);
             }
-            }
+        }
+
         public KNmSrott()
         {
         }
@@ -302,21 +303,21 @@ namespace KNmSrottBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex2)
+            catch (CommunicationException ex)
             {
                 p_data_out = 0;
-                p_txtError = ex2.Message;
+                p_txtError = ex.Message;
                 return 0;
             }
-            catch (TimeoutException ex3)
+            catch (TimeoutException ex)
             {
                 p_data_out = 0;
-                p_txtError = ex3.Message;
+                p_txtError = ex.Message;
                 return 0;
             }
-            catch (Exception ex4)
+            catch (Exception ex)
             {
-                throw new COMException(ex4.Message);
+                throw new COMException(ex.Message);
             }
         }
 
@@ -345,17 +346,17 @@ namespace KNmSrottBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex2)
+            catch (CommunicationException ex)
             {
-                throw new COMException(ex2.GetType().FullName + this.Message);
+                throw new COMException(ex.GetType().FullName + this.Message);
             }
-            catch (TimeoutException ex3)
+            catch (TimeoutException ex)
             {
-                throw new COMException(ex3.GetType().FullName + this.Message);
+                throw new COMException(ex.GetType().FullName + this.Message);
             }
-            catch (Exception ex4)
+            catch (Exception ex)
             {
-                throw new COMException(ex4.GetType().FullName + ex4.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -487,14 +488,11 @@ namespace KNmSrottBD
     
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] array;
-            int result;
             object[] array2;
-            int result2;
             try
             {
-                array = (object[])pDataIN;
-                result = this.com.EjecutarSQL(array, out array2, out pStError);
+                object[] array = (object[])pDataIN;
+                int result = this.com.EjecutarSQL(array, out array2, out pStError);
                 pDataOUT = array2;
                 return result;
             }
@@ -505,10 +503,10 @@ namespace KNmSrottBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                array = (object[])pDataIN;
-                result2 = this.com.EjecutarSQL(array, out array2, out pStError);
+                object[] array = (object[])pDataIN;
+                int result = this.com.EjecutarSQL(array, out array2, out pStError);
                 pDataOUT = array2;
-                return result2;
+                return result;
             }
             catch (TimeoutException ex)
             {
