@@ -40,13 +40,14 @@ namespace KNmSrottBD.Tests
         }
     }
 
-    public class KNmSrottTests : IClassFixture<Server>
+    // Each test gets a host of its own: under Mono, a host that has served sessions that broke off may leave a new connection unanswered.
+    public class KNmSrottTests : IDisposable
     {
-        readonly Server server;
+        readonly Server server = new Server();
 
-        public KNmSrottTests(Server server)
+        public void Dispose()
         {
-            this.server = server;
+            server.Dispose();
         }
 
         KNmSrott Connect(string user, string company)
